@@ -31,6 +31,7 @@ using Torrimex.Obdatra.SharedLocalModules;
 using Torrimex.Obdatra.SharedUI;
 using Torrimex.Obdatra.SharedUI.RangeBearing;
 using Torrimex.Obdatra.Applications.AbstractChart.Info;
+using Cursor = System.Windows.Forms.Cursor;
 
 namespace Torrimex.Obdatra.Applications.AbstractChart
 {
@@ -729,7 +730,7 @@ namespace Torrimex.Obdatra.Applications.AbstractChart
             set
             {
                 this._ChartShift = value;
-                if (this._ChartShift == ChartShiftEnum.No)
+                if (this._ChartShift == ChartShiftEnum.Off)
                 {
                     // Turning chart shift off also clears the shared global offset, which affects
                     // every GlobePoint.

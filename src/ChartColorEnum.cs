@@ -152,5 +152,47 @@ namespace Torrimex.Obdatra.Applications.AbstractChart
         /// </summary>
         [Description("Background colour to draw a chart symbol")]
         ChartSymbolBackgroundSolid,
+
+        /// <summary>
+        /// White or black text and background.
+        /// </summary>
+        [Description("White or black text and background")]
+        WhiteBlack,
+
+        /// <summary>
+        /// Red.
+        /// </summary>
+        [Description("Red")]
+        RedColor,
+
+        /// <summary>
+        /// Green.
+        /// </summary>
+        [Description("Green")]
+        GreenColor,
+
+        /// <summary>
+        /// Highlight of the vessel underway.
+        /// </summary>
+        [Description("Highlight of the vessel underway")]
+        UnderwayColor,
+
+        /// <summary>
+        /// Grid lines.
+        /// </summary>
+        [Description("Grid lines")]
+        GridLineColor,
+
+        /// <summary>
+        /// Minor tics.
+        /// </summary>
+        [Description("Minor tics")]
+        MinorTicColor,
+
+        /// <summary>
+        /// Lines.
+        /// </summary>
+        [Description("Lines")]
+        LineColor,
 	}
 }

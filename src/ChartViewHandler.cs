@@ -420,7 +420,7 @@ namespace Torrimex.Obdatra.Applications.AbstractChart
                         if (layerFound != null &&
                             layerFound.Name != "EditRoute" && routeShape != null)
                         {
-                            ShiftRoute(routeShape, "ActiveRoute", "Route");
+                            ShiftRoute(routeShape, "Route", "ActiveRoute");
                         }
 
                         if (CurrentView.Name == "V102b")

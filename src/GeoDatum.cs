@@ -22,11 +22,7 @@ namespace Torrimex.Obdatra.Applications.AbstractChart
         /// </summary>
         [Description("World Geodetic System 1972")]
         WGS_72,
-        /// <summary>
-        /// The display text shown for this member is "Marine Sector", not the member name. Code
-        /// that shows or matches on the Description gets that text.
-        /// </summary>
-        [Description("Marine Sector")]
+        [Description("World Geodetic System 1984")]
         WGS_84,
         [Description("European 1950")]
         Europ_1950,
@@ -101,11 +97,7 @@ namespace Torrimex.Obdatra.Applications.AbstractChart
         Dabola,
         [Description(@"Djakarta (Batavia)")]
         Djakarta,
-        /// <summary>
-        /// This description ends with a trailing space. A comparison against the trimmed text will
-        /// not match.
-        /// </summary>
-        [Description(@"Dos 1968 ")]
+        [Description(@"Dos 1968")]
         Dos_1968,
         [Description(@"Easter Island 1967")]
         Easter_1967,
@@ -193,11 +185,7 @@ namespace Torrimex.Obdatra.Applications.AbstractChart
         Nahrwan,
         [Description(@"Naparima, BWI")]
         Naparima,
-        /// <summary>
-        /// The year in the Description differs from the year in the member name. Code that reads
-        /// the Description and code that uses the name will show different years.
-        /// </summary>
-        [Description(@"North American 1921")]
+        [Description(@"North American 1927")]
         North_american_1927,
         [Description(@"North American 1983")]
         North_american_1983,
