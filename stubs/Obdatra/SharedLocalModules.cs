@@ -500,13 +500,14 @@ namespace Torrimex.Obdatra.SharedLocalModules
         public RadarHandler()
         {
             Range = 1852.0 * 1.5;
-            OneSweepTime = 2.5;
+            OneSweepTime = 2500;
             _Answer.Interval = AnswerDelay;
             _Answer.Tick += delegate { Answer(); };
         }
 
         public RadarStatusEnum Status { get; set; }
         public double Range { get; private set; }
+        /// <summary>Milliseconds for one turn of the antenna.</summary>
         public double OneSweepTime { get; set; }
 
         public void ExternalRangeChangeRequest(double range, bool up)
