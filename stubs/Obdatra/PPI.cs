@@ -66,16 +66,18 @@ namespace Torrimex.Obdatra.PPI
             RotateAt(size, resolution, degrees, new Point(size.Width / 2, size.Height / 2));
         }
 
+        /// <summary>The canvas turned by the degrees, so the image turns back by them about the point.</summary>
         public void RotateAt(Size size, double resolution, double degrees, Point center)
         {
-            Placement.RotateAt((float)degrees, center, MatrixOrder.Append);
+            Placement.RotateAt((float)-degrees, center, MatrixOrder.Append);
         }
 
+        /// <summary>As the chart zooms: the point comes to the centre of the canvas, scaled by the factor.</summary>
         public void Scale(Size size, double resolution, double factor, float x, float y)
         {
             Placement.Translate(-x, -y, MatrixOrder.Append);
             Placement.Scale((float)factor, (float)factor, MatrixOrder.Append);
-            Placement.Translate(x, y, MatrixOrder.Append);
+            Placement.Translate(size.Width / 2f, size.Height / 2f, MatrixOrder.Append);
         }
 
         public void Dispose()

@@ -490,7 +490,7 @@ namespace Torrimex.Obdatra.SharedLocalModules
     }
 
     /// <summary>The radar device's range and status. A range request is answered later, as the device does.</summary>
-    public class RadarHandler
+    public class RadarHandler : IDisposable
     {
         public const int AnswerDelay = 200; // milliseconds
         private readonly Timer _Answer = new Timer();
@@ -527,6 +527,12 @@ namespace Torrimex.Obdatra.SharedLocalModules
                 r *= 2;
             Range = (!_Up && r > _Requested && r > 1852.0 / 8) ? r / 2 : r;
             EventMediatorFacade.Publish(new LocalRangeEventArgs(Range));
+        }
+
+        /// <summary>Closes the device: a request not yet answered gets no answer.</summary>
+        public void Dispose()
+        {
+            _Answer.Dispose();
         }
     }
 
@@ -612,6 +618,8 @@ namespace Torrimex.Obdatra.SharedLocalModules
         /// <summary>Starts every module afresh, as at power-up.</summary>
         public static void Reset()
         {
+            if (RadarHandler != null)
+                RadarHandler.Dispose();
             VoyageHandler = new VoyageHandler();
             SelectionHandler = new SelectionHandler();
             RouteHandler = new RouteHandler();

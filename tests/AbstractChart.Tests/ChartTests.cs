@@ -251,9 +251,19 @@ namespace AbstractChart.Tests
             }
         }
 
-        static double Turn(Matrix m)
+        /// <summary>The radar image moves with the chart: a place's pixel before and after the change agree.</summary>
+        static void Aligned(Host h, Action change)
         {
-            return Math.Atan2(m.Elements[1], m.Elements[0]) * 180 / Math.PI;
+            GlobePoint place = h.At(500, 200);
+            PointF[] p = { h.Pixel(place) };
+            Matrix m = h.Chart.PPI.Placement.Clone();
+            m.Invert();
+            change();
+            m.Multiply(h.Chart.PPI.Placement, MatrixOrder.Append);
+            m.TransformPoints(p);
+            Point after = h.Pixel(place);
+            Assert.InRange(p[0].X, after.X - 1.5, after.X + 1.5);
+            Assert.InRange(p[0].Y, after.Y - 1.5, after.Y + 1.5);
         }
 
         [Fact]
@@ -262,23 +272,14 @@ namespace AbstractChart.Tests
             using (Host h = new Host())
             {
                 RadarOn(h);
-                float y = h.Chart.PPI.Placement.OffsetY;
-                h.Chart.Center = h.At(400, 200);
-                Assert.Equal(y + 100, h.Chart.PPI.Placement.OffsetY, 3);
-
-                h.Chart.TestRotate = Angle.Deg(30);
+                Aligned(h, () => h.Chart.Center = h.At(400, 200));
+                Aligned(h, () => h.Chart.TestRotate = Angle.Deg(30));
                 Assert.Equal(30, h.Chart.Azimuth.InDeg, 6);
                 Assert.Equal(30, h.Chart.PPI.CanvasAzimuth.InDeg, 6);
-                Assert.Equal(30, Turn(h.Chart.PPI.Placement), 3);
-
-                h.Chart.Rotate(Angle.Deg(30));
-                Assert.Equal(30, Turn(h.Chart.PPI.Placement), 3);
-
-                // Turned back about a point off the centre, that point's pixel is where the overlay turned.
-                GlobePoint pivot = h.At(300, 300);
-                h.Chart.RotateAt(Angle.Zero, pivot, h.Chart.Center);
-                Assert.Equal(0, h.Chart.Azimuth.InDeg, 6);
-                Assert.Equal(0, Turn(h.Chart.PPI.Placement), 3);
+                Aligned(h, () => h.Chart.RotateAt(Angle.Deg(300), h.At(300, 300), h.At(200, 200)));
+                Assert.Equal(300, h.Chart.Azimuth.InDeg, 6);
+                Aligned(h, () => h.Chart.UserInitiatedZoom(2, new Point(200, 100)));
+                Aligned(h, () => h.Chart.UserInitiatedPan(CanvasArea.Bottom));
             }
         }
 

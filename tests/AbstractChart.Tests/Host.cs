@@ -86,10 +86,12 @@ namespace AbstractChart.Tests
             SharedModuleManager.VoyageHandler.SetFix(pos, heading ? Angle.Deg(90) : (Angle?)null, v, v);
         }
 
+        static int _Routes;
+
         /// <summary>Stores a route through the positions, as the route module saves one.</summary>
         public static Route SaveRoute(params GlobePoint[] points)
         {
-            Route r = new Route("R");
+            Route r = new Route("R" + ++_Routes);
             r.InitRoutePoints(points.Select(p => new RoutePoint(r, Guid.NewGuid(), p)).ToArray());
             SharedModuleManager.RouteHandler.SaveRoute(r);
             return r;
