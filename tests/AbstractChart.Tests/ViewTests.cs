@@ -295,6 +295,8 @@ namespace AbstractChart.Tests
                 rs[1].LinkID = link;
                 h.On<RoutePointShape>("Route").Single().LinkID = link;
                 rs[0].Move(h.At(100, 50));
+                Guid snapped = Guid.NewGuid();
+                rs[0].WaypointID = snapped;
                 rs.Append(new RoutePointShape(rs, h.At(300, 100)));
 
                 Assert.Equal(3, h.View.FinishEditRoute(rs).Points.Length);
@@ -302,6 +304,7 @@ namespace AbstractChart.Tests
                 Guid wp = r.Point(1).WaypointID;
                 Assert.NotEqual(Guid.Empty, wp);
                 Assert.Equal(wp, other.Point(0).WaypointID);
+                Assert.Equal(snapped, r.Point(0).WaypointID);
                 Assert.Equal(Guid.Empty, r.Point(2).WaypointID);
                 Assert.Single(h.On<UserObjectShape>("WayPoint"));
                 Assert.Equal(2, h.Chart.Find(new SearchRoutePointWithUserObjectRef(wp)).Count);
