@@ -425,11 +425,11 @@ namespace AbstractChart.Tests
         {
             using (Host h = new Host())
             {
-                h.Chart.ObjectInfo = Objects("<GeoObject OutputString='a' OutputShortString='b'/>");
+                h.Chart.ObjectsFound = Objects("<GeoObject OutputString='a' OutputShortString='b'/>");
                 Assert.Null(h.Chart.QuickInfo(Host.Home, true).LongInfo);
 
                 // A light without its short text keeps the text built so far.
-                h.Chart.ObjectInfo = Objects("<GeoObject Acronym='BOYLAT' OutputString='a' OutputShortString='b'/>"
+                h.Chart.ObjectsFound = Objects("<GeoObject Acronym='BOYLAT' OutputString='a' OutputShortString='b'/>"
                     + "<GeoObject Acronym='LIGHTS' OutputString='c'/>");
                 ChartObjectInfo info = h.Chart.QuickInfo(Host.Home, true);
                 Assert.Equal("a\nc", info.LongInfo);
@@ -437,7 +437,7 @@ namespace AbstractChart.Tests
                 Assert.Equal(Guid.Empty, info.ID);
 
                 // The light that is the object itself is not added twice.
-                h.Chart.ObjectInfo = Objects("<GeoObject Acronym='LIGHTS' OutputString='a' OutputShortString='b'/>");
+                h.Chart.ObjectsFound = Objects("<GeoObject Acronym='LIGHTS' OutputString='a' OutputShortString='b'/>");
                 info = h.Chart.QuickInfo(Host.Home, true);
                 Assert.Equal("a", info.LongInfo);
                 Assert.Equal("b", info.ShortInfo);
@@ -453,7 +453,7 @@ namespace AbstractChart.Tests
                 Assert.Equal("WRECKS: Wreck, depth 12 m, dangerous to navigation\n", info.LongInfo);
                 Assert.Equal(new Size(32, 24), info.Pictures.Single().Size);
 
-                h.Chart.ObjectInfo = Objects("<GeoObject Acronym='A' OutputString='a' Photo='Photos/wreck.png'/>"
+                h.Chart.ObjectsFound = Objects("<GeoObject Acronym='A' OutputString='a' Photo='Photos/wreck.png'/>"
                     + "<GeoObject Acronym='B' OutputString='b' Photo='Photos/wreck.png'/><GeoObject Acronym='C' OutputString='c'/>");
                 info = h.Chart.FullInfo(Host.Home);
                 Assert.Equal("A: a\nB: b\nC: c\n", info.LongInfo);

@@ -124,7 +124,7 @@ namespace AbstractChart.Tests
     class ProbeChart : PlainChart
     {
         public readonly List<string> Calls = new List<string>();
-        public XmlDocument ObjectInfo;
+        public XmlDocument ObjectsFound;
 
         public ProbeChart() : base("Chart") { }
 
@@ -132,7 +132,7 @@ namespace AbstractChart.Tests
 
         public override XmlDocument FindObjectInfo(GlobePoint pos, bool quickInfo)
         {
-            return ObjectInfo ?? base.FindObjectInfo(pos, quickInfo);
+            return ObjectsFound ?? base.FindObjectInfo(pos, quickInfo);
         }
 
         protected override void ActivateGuardZone(Angle halfWidth, Duration lookAhead)
