@@ -4,7 +4,7 @@
   <xsl:output method="text"/>
   <xsl:template match="/*">
     <xsl:for-each select="//GeoObject">
-      <xsl:value-of select="concat(@Acronym, ': ', @OutputString, '&#10;')"/>
+      <xsl:value-of select="concat(@Acronym, ': ', @OutputString, '&#10;')" disable-output-escaping="yes"/>
     </xsl:for-each>
   </xsl:template>
 </xsl:stylesheet>

@@ -420,7 +420,7 @@ namespace Torrimex.Obdatra.Applications.AbstractChart
                         if (layerFound != null &&
                             layerFound.Name != "EditRoute" && routeShape != null)
                         {
-                            ShiftRoute(routeShape, "Route", "ActiveRoute");
+                            ShiftRoute(routeShape, layerFound.Name, "ActiveRoute");
                         }
 
                         if (CurrentView.Name == "V102b")
@@ -977,9 +977,9 @@ namespace Torrimex.Obdatra.Applications.AbstractChart
                                 {
                                     p.WaypointID = wpid;
                                 }
-                                // Routes are keyed by name, so a route touched by several links is
-                                // saved only once by the caller.
-                                updatedRoutes[r.Name] = r;
+                                // Routes are keyed by ID, so a route touched by several links is
+                                // saved only once by the caller, and routes named alike are each saved.
+                                updatedRoutes[r.ID] = r;
                             }
                         }
                     }

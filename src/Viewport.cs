@@ -221,6 +221,7 @@ namespace Torrimex.Obdatra.Applications.AbstractChart
                     newRotation = true;
                 }
 
+                if (newRotation) { g = _Canvas.GetContext(); pt = g.ToDev(position); }
                 if (_Canvas.ShowBoat)
                 {
                     bool insideCenterCircle = _Canvas.InCircle(position, _Canvas.CenterRadiusPixels, _Canvas.GetCanvasCenter());

@@ -1,12 +1,13 @@
 // Stand-in for the product's chart renderer, a ChartCanvas subclass. It draws no chart: it keeps
 // the view (centre, azimuth, scale), pans by PanFactor of the view, draws the chart objects of
-// ChartObjects.xml as dots and the vessel where SetVessel puts it, and answers object queries and
-// photos from that file.
+// ChartObjects.xml as dots and the vessel where SetVessel puts it, and answers object queries
+// (nearest first) and photos from that file.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
 using Torrimex.Obdatra.Applications.AbstractChart;
@@ -107,7 +108,9 @@ namespace Torrimex.Obdatra.ChartEngine
             doc.AppendChild(root);
             IGlobeContext g = GetContext();
             Point p = g.ToDev(pos);
-            foreach (XmlElement o in _Objects.SelectNodes("//GeoObject"))
+            // Nearest first, so QuickInfo reads the object closest to the position asked.
+            foreach (XmlElement o in _Objects.SelectNodes("//GeoObject").Cast<XmlElement>()
+                .OrderBy(e => { Point q = g.ToDev(Place(e)); return Math.Pow(q.X - p.X, 2) + Math.Pow(q.Y - p.Y, 2); }))
             {
                 Point q = g.ToDev(Place(o));
                 if (Math.Abs(q.X - p.X) <= _QueryAreaSizeInPixels && Math.Abs(q.Y - p.Y) <= _QueryAreaSizeInPixels)

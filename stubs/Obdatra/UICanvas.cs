@@ -308,6 +308,7 @@ namespace Torrimex.Obdatra.UICanvas
         public void SetViewHandler(ViewHandler viewHandler)
         {
             ViewHandler = viewHandler;
+            viewHandler.Resized();
         }
 
         /// <summary>The pane that holds this canvas, null until it is placed in one.</summary>

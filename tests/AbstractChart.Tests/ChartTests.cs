@@ -321,6 +321,7 @@ namespace AbstractChart.Tests
         {
             using (Host h = new Host())
             {
+                Assert.Equal(new Size(800, 600), h.Chart.PPI.Size);  // sized from the start
                 RadarOn(h);
                 h.Form.ClientSize = new Size(600, 600);
                 Assert.Equal(new Size(600, 600), h.Chart.PPI.Size);
@@ -417,6 +418,11 @@ namespace AbstractChart.Tests
                 Assert.Equal("Buoy No 3", info.ShortInfo);
 
                 Assert.Null(h.Chart.QuickInfo(h.At(0, 0), true).LongInfo);
+
+                // The buoy is within the query area too, but the nearest object answers.
+                GlobePoint wreck = GlobePoint.Degrees(-36.84, 174.815);
+                h.Chart.SetView(20000, wreck, Angle.Zero);
+                Assert.Equal("Wreck 12 m", h.Chart.QuickInfo(wreck, false).ShortInfo);
             }
         }
 
@@ -454,9 +460,9 @@ namespace AbstractChart.Tests
                 Assert.Equal(new Size(32, 24), info.Pictures.Single().Size);
 
                 h.Chart.ObjectsFound = Objects("<GeoObject Acronym='A' OutputString='a' Photo='Photos/wreck.png'/>"
-                    + "<GeoObject Acronym='B' OutputString='b' Photo='Photos/wreck.png'/><GeoObject Acronym='C' OutputString='c'/>");
+                    + "<GeoObject Acronym='B' OutputString='b' Photo='Photos/wreck.png'/><GeoObject Acronym='C' OutputString='Rocks &amp; shoals &lt;2 m'/>");
                 info = h.Chart.FullInfo(Host.Home);
-                Assert.Equal("A: a\nB: b\nC: c\n", info.LongInfo);
+                Assert.Equal("A: a\nB: b\nC: Rocks & shoals <2 m\n", info.LongInfo);
                 Assert.Single(info.Pictures);
             }
         }

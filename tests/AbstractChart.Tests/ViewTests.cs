@@ -49,8 +49,8 @@ namespace AbstractChart.Tests
                 }
                 h.Chart.LookAheadRadius = 0.5;
                 h.Chart.VesselOffset = offset;
-                h.Chart.Orientation = orientation;
                 h.Chart.ShowBoat = true;
+                h.Chart.Orientation = orientation;
                 Assert.Equal(azimuth, h.Chart.Azimuth.InDeg, 3);
                 Point p = h.Pixel(vessel);
                 Assert.InRange(p.X, x - 1, x + 1);
@@ -108,6 +108,9 @@ namespace AbstractChart.Tests
                 Assert.Equal(3, h.Chart.GetLayer("ActiveRoute").FindAll().Count);
                 Assert.True(r.Display);
                 Assert.Equal(new[] { "Return-1", "UpdateButtonStates" }, h.Controller.Calls.Skip(1));
+
+                Publish(r.ID, LocalRouteEventTypeEnum.Activate);
+                Assert.Equal(3, h.Chart.GetLayer("ActiveRoute").FindAll().Count);
             }
         }
 
@@ -290,16 +293,22 @@ namespace AbstractChart.Tests
             {
                 Route r = Host.SaveRoute(h.At(100, 100), h.At(200, 100));
                 Route other = Host.SaveRoute(h.At(200, 200));
+                Route twin = new Route(other.Name);
+                twin.InitRoutePoints(new[] { new RoutePoint(twin, Guid.NewGuid(), h.At(250, 200)) });
+                Routes.SaveRoute(twin);
                 RouteShape rs = BeginEdit(h, r);
                 Guid link = Guid.NewGuid();
                 rs[1].LinkID = link;
-                h.On<RoutePointShape>("Route").Single().LinkID = link;
+                foreach (RoutePointShape p in h.On<RoutePointShape>("Route"))
+                    p.LinkID = link;
                 rs[0].Move(h.At(100, 50));
                 Guid snapped = Guid.NewGuid();
                 rs[0].WaypointID = snapped;
                 rs.Append(new RoutePointShape(rs, h.At(300, 100)));
 
+                h.Controller.Calls.Clear();
                 Assert.Equal(3, h.View.FinishEditRoute(rs).Points.Length);
+                Assert.Equal(3, h.Controller.Calls.Count(c => c == "UpdateRouteDialog"));  // the two routes named alike are each saved
                 Assert.Equal(new[] { h.At(100, 50), h.At(200, 100), h.At(300, 100) }, Enumerable.Range(0, 3).Select(i => r.Point(i).Position));
                 Guid wp = r.Point(1).WaypointID;
                 Assert.NotEqual(Guid.Empty, wp);
@@ -307,9 +316,9 @@ namespace AbstractChart.Tests
                 Assert.Equal(snapped, r.Point(0).WaypointID);
                 Assert.Equal(Guid.Empty, r.Point(2).WaypointID);
                 Assert.Single(h.On<UserObjectShape>("WayPoint"));
-                Assert.Equal(2, h.Chart.Find(new SearchRoutePointWithUserObjectRef(wp)).Count);
+                Assert.Equal(3, h.Chart.Find(new SearchRoutePointWithUserObjectRef(wp)).Count);
                 Assert.Empty(h.Chart.GetLayer("EditRoute").FindAll());
-                Assert.Equal(2, h.On<RouteShape>("Route").Count);
+                Assert.Equal(3, h.On<RouteShape>("Route").Count);
             }
         }
 
