@@ -1500,7 +1500,6 @@ namespace Torrimex.Obdatra.Applications.AbstractChart
             get
             {
                 return (SharedModuleManager.RadarHandler.Status == EventMediatorPublishableEvents.RadarStatusEnum.Operate ||
-                    SharedModuleManager.RadarHandler.Status == EventMediatorPublishableEvents.RadarStatusEnum.Standby ||
                     AppSettingsHelper.DebugRadar);
             }
         }

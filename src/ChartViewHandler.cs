@@ -310,10 +310,9 @@ namespace Torrimex.Obdatra.Applications.AbstractChart
                     }
                     break;
 
-                // This case reads routeShape without a null check, so the route must be on the
-                // chart when this event arrives.
+                // A route that is not shown on this chart has no shape here and nothing to reset.
                 case LocalRouteEventTypeEnum.ResetWaypoints:
-                    for (int i = 0; i < routeShape.Count; i++)
+                    for (int i = 0; routeShape != null && i < routeShape.Count; i++)
                     {
                         RoutePointShape rp = (RoutePointShape)routeShape[i];
                         rp.WaypointID = rp.LinkID = Guid.Empty;

@@ -310,7 +310,8 @@ namespace AbstractChart.Tests
                 h.Chart.RadarOpacity = 300;
                 Assert.Equal(44, h.Chart.RadarOpacity);
 
-                SharedModuleManager.RadarHandler.Status = RadarStatusEnum.Off;
+                // A radar on standby sends no spokes, so the overlay goes off.
+                SharedModuleManager.RadarHandler.Status = RadarStatusEnum.Standby;
                 Update(h, () => !h.Chart.RadarOverlayActive);
                 Assert.DoesNotContain(h.Chart.PPI, SharedModuleManager.RadarSpokeHandler.Attached);
             }

@@ -129,6 +129,8 @@ namespace AbstractChart.Tests
                 Publish(r.ID, LocalRouteEventTypeEnum.ResetWaypoints);
                 Assert.Equal(Guid.Empty, rps.WaypointID);
                 Assert.Equal(Guid.Empty, rps.LinkID);
+                // A route not shown on this chart has nothing to reset.
+                Publish(Guid.NewGuid(), LocalRouteEventTypeEnum.ResetWaypoints);
 
                 Route other = Host.SaveRoute(h.At(300, 100));
                 Publish(other.ID, LocalRouteEventTypeEnum.Suspend);
