@@ -144,12 +144,12 @@ namespace Torrimex.Obdatra.Applications.AbstractChart
 
                 Angle heading = voyageHandler.Heading;
 
-                double LAR = _Canvas.LookAheadRadius;
+                double lookAheadRadius = _Canvas.LookAheadRadius;
 
-                double arcH = _Canvas.Height / 2.0;
-                double arcW = _Canvas.Width / 2.0;
+                double halfHeight = _Canvas.Height / 2.0;
+                double halfWidth = _Canvas.Width / 2.0;
 
-                bool newRotation = false;
+                bool viewChanged = false;
 
                 if (reliableHeading)
                 {
@@ -181,47 +181,44 @@ namespace Torrimex.Obdatra.Applications.AbstractChart
 
                     if (_Canvas.ShowBoat && isBowOrAuto && _Canvas.VesselOffset == VesselOffsetEnum.Binnacle)
                     {
-                        // A zero-size rectangle at the vertical position (LAR + 1) * half height,
+                        // A zero-size rectangle at the vertical position (look-ahead radius + 1) * half height,
                         // then inflated to full width and a quarter of the height; the boat must
                         // stay in this band below centre.
-                        Rectangle r = new Rectangle(_Canvas.Width >> 1, (int)((LAR + 1) * (_Canvas.Height / 2.0)), 0, 0);
+                        Rectangle r = new Rectangle(_Canvas.Width >> 1, (int)((lookAheadRadius + 1) * halfHeight), 0, 0);
                         r.Inflate(_Canvas.Width >> 1, _Canvas.Height >> 3);
 
                         bool shipPositionOutsideArea = _Canvas.ShowBoat && !r.Contains(pt);
                         if (mustRotate || shipPositionOutsideArea)
                         {
                             IGlobeCalc calc = GlobeCalc.Instance(Curve.GreatCircle);
-                            // The centre is placed LAR half-heights ahead of the boat along the
-                            // new rotation; with a 600 px tall canvas and LAR 0.5 that is 150 px,
+                            // The centre is placed look-ahead radius half-heights ahead of the boat along
+                            // the new rotation; with a 600 px tall canvas and a radius of 0.5 that is 150 px,
                             // turned into metres by dividing by Resolution.
-                            double Cy = arcH * LAR;
-                            double resolution = _Canvas.Resolution;
-                            double meters = Cy / resolution;
-                            Distance distance = Distance.Meters(meters);
+                            Distance distance = Distance.Meters(halfHeight * lookAheadRadius / _Canvas.Resolution);
                             GlobePoint newCenterPos = calc.Travel(position, newRotationAngle, distance);
                             _Canvas.RotateAt(newRotationAngle, position, newCenterPos);
 
-                            newRotation = true;
+                            viewChanged = true;
                         }
                     }
                     else if (mustRotate)
                     {
                         _Canvas.Rotate(newRotationAngle);
-                        newRotation = true;
+                        viewChanged = true;
                     }
                 }
                 else if (orientation == Torrimex.Obdatra.SharedLocalModules.Orientation.Auto && voyageHandler.HasActiveRoute)
                 {
                     _Canvas.Rotate(SharedModuleManager.VoyageHandler.LegCourse());
-                    newRotation = true;
+                    viewChanged = true;
                 }
                 else if (_Canvas.Azimuth.InDeg != 0.0)
                 {
                     _Canvas.Rotate(Angle.Zero);
-                    newRotation = true;
+                    viewChanged = true;
                 }
 
-                if (newRotation) { g = _Canvas.GetContext(); pt = g.ToDev(position); }
+                if (viewChanged) { g = _Canvas.GetContext(); pt = g.ToDev(position); }
                 if (_Canvas.ShowBoat)
                 {
                     bool insideCenterCircle = _Canvas.InCircle(position, _Canvas.CenterRadiusPixels, _Canvas.GetCanvasCenter());
@@ -233,7 +230,7 @@ namespace Torrimex.Obdatra.Applications.AbstractChart
                         if (!insideCenterCircle)
                         {
                             _Canvas.Center = position;
-                            newRotation = true;
+                            viewChanged = true;
                         }
                     }
                     else
@@ -244,8 +241,8 @@ namespace Torrimex.Obdatra.Applications.AbstractChart
 
                             // Screen Y grows downward, so dy is flipped to measure where the boat
                             // sits from the canvas centre.
-                            double dx = arcW - pt.X;
-                            double dy = pt.Y - arcH;
+                            double dx = halfWidth - pt.X;
+                            double dy = pt.Y - halfHeight;
                             Angle targetOffset = Angle.Rad(Math.Atan2(dx, dy));
 
                             Angle currentOffset = heading - _Canvas.Azimuth;
@@ -258,15 +255,15 @@ namespace Torrimex.Obdatra.Applications.AbstractChart
                             if (offsetDiff.InDeg > _Canvas.AngleDelay || insideCenterCircle || shipPositionOutsideArea)
                             {
                                 double rad = currentOffset.InRad;
-                                double x = arcW * LAR;
-                                double y = arcH * LAR;
+                                double x = halfWidth * lookAheadRadius;
+                                double y = halfHeight * lookAheadRadius;
                                 // The new centre lies ahead of the boat along its heading on
-                                // screen, scaled by LAR on each half-axis; sine gives X and
+                                // screen, scaled by the look-ahead radius on each half-axis; sine gives X and
                                 // negative cosine gives Y because screen Y points down.
                                 int dpx = (int)(x * Math.Sin(rad));
                                 int dpy = (int)(-y * Math.Cos(rad));
                                 _Canvas.Center = g.ToGlobe(new Point(pt.X + dpx, pt.Y + dpy));
-                                newRotation = true;
+                                viewChanged = true;
                             }
                         }
                     }
@@ -274,7 +271,7 @@ namespace Torrimex.Obdatra.Applications.AbstractChart
 
                 // The stamp only moves when the view actually changed, so an update that changes
                 // nothing does not hold back the next one.
-                if (newRotation)
+                if (viewChanged)
                     _LastUpdate = t;
             }
         }
