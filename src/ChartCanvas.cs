@@ -2125,7 +2125,7 @@ namespace Torrimex.Obdatra.Applications.AbstractChart
 
             // Picks the smaller of the two ratios so the whole frame fits the window. For example
             // a 100x50 frame in an 800x600 window gives min(8, 12) = 8.
-            factor = Math.Min((double)windowW / (double)frameW, (double)windowH / (double)frameH);
+            factor = Math.Min((double)windowW / frameW, (double)windowH / frameH);
 
             Point p = new Point(zoomFrame.X + (frameW / 2), zoomFrame.Y + (frameH / 2));
 
@@ -2137,9 +2137,9 @@ namespace Torrimex.Obdatra.Applications.AbstractChart
             // Starts from the extreme values so that the first point always sets all four bounds.
             const int outOfRange = Int32.MinValue;
             int right = outOfRange;
-            int top = outOfRange;
+            int bottom = outOfRange;
             int left = Int32.MaxValue;
-            int bottom = Int32.MaxValue;
+            int top = Int32.MaxValue;
             IGlobeContext gc = GetContext();
             Point p;
 
@@ -2149,12 +2149,12 @@ namespace Torrimex.Obdatra.Applications.AbstractChart
 
                 if (p.X > right)
                     right = p.X;
-                if (p.Y > top)
-                    top = p.Y;
+                if (p.Y > bottom)
+                    bottom = p.Y;
                 if (p.X < left)
                     left = p.X;
-                if (p.Y < bottom)
-                    bottom = p.Y;
+                if (p.Y < top)
+                    top = p.Y;
             }
 
             if (pos.HasValue)
@@ -2163,16 +2163,14 @@ namespace Torrimex.Obdatra.Applications.AbstractChart
 
                 if (p.X > right)
                     right = p.X;
-                if (p.Y > top)
-                    top = p.Y;
+                if (p.Y > bottom)
+                    bottom = p.Y;
                 if (p.X < left)
                     left = p.X;
-                if (p.Y < bottom)
-                    bottom = p.Y;
+                if (p.Y < top)
+                    top = p.Y;
             }
-            // In device coordinates Y grows downward, so "bottom" holds the smallest Y and becomes
-            // the Rectangle's top.
-            return new Rectangle(left, bottom, (right - left), (top - bottom));
+            return new Rectangle(left, top, (right - left), (bottom - top));
         }
 
         #region IMapCanvas Members
