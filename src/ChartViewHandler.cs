@@ -251,12 +251,12 @@ namespace Torrimex.Obdatra.Applications.AbstractChart
             list.AddRange(Canvas.GetLayer("EditRoute").FindAll());
             foreach (IShape shape in list)
             {
-                RoutePointShape rhs = shape as RoutePointShape;
-                if (rhs != null && unlink.ContainsKey(rhs.RoutePointID))
+                RoutePointShape rps = shape as RoutePointShape;
+                if (rps != null && unlink.ContainsKey(rps.RoutePointID))
                 {
                     // Both the waypoint and the pending link are cleared, so the point neither
                     // shows the waypoint nor creates one when the edit is finished.
-                    rhs.WaypointID = rhs.LinkID = Guid.Empty;
+                    rps.WaypointID = rps.LinkID = Guid.Empty;
                 }
             }
         }
@@ -960,7 +960,7 @@ namespace Torrimex.Obdatra.Applications.AbstractChart
                     {
                         RouteShape srs = list[k];
                         Route r = srs.Route();
-                        // Loop throughL all waypoints in this route
+                        // Loop through all waypoints in this route
                         for (int l = 0; l < srs.Count; l++)
                         {
                             RoutePointShape rpx = (RoutePointShape)srs[l];
@@ -1006,7 +1006,7 @@ namespace Torrimex.Obdatra.Applications.AbstractChart
                 f.Remove(rs);
                 t.Add(rs);
 
-                // Loop through L all waypoints in this route
+                // Loop through all waypoints in this route
                 for (int i = 0; i < rs.Count; i++)
                 {
                     RoutePointShape rps = (RoutePointShape)rs[i];
